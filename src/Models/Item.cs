@@ -1,0 +1,7 @@
+namespace Deadpool.Models
+{
+    public class Item
+    {
+        public string Path { get; set; }
+    }
+}
