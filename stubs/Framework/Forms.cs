@@ -307,7 +307,7 @@ namespace Xamarin.Forms
         readonly Action<object> execute;
         public Command(Action<object> execute) { this.execute = execute; }
         public Command(Action execute) : this(_ => execute()) { }
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
         public bool CanExecute(object parameter) => true;
         public void Execute(object parameter) => execute(parameter);
     }
