@@ -1,6 +1,5 @@
 namespace Deadpool.Views {
     using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
 
     [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\ItemDetailPage.xaml")]
     public partial class ItemDetailPage : Xamarin.Forms.ContentPage {
