@@ -66,7 +66,7 @@ namespace Android.Content
 
         static XElement Read(string file) => XDocument.Load(System.IO.Path.Combine(AppContext.BaseDirectory, file)).Root;
 
-        public string PackageName => (string)Read("AndroidManifest.xml").Attribute("package");
+        public string PackageName { get; } = (string)Read("AndroidManifest.xml").Attribute("package");
 
         public void StartActivity(Intent intent) => Host.Print("activity: " + intent);
 
