@@ -130,21 +130,25 @@ namespace Deadpool.Services
 			};
 
 
-			var imageBitmap = await GetBitmap(image);
-
-			Bitmap bmp = imageBitmap;
-
-			var sdCardPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "icon.png");
-
-			using (var stream = new FileStream(sdCardPath.AbsolutePath, FileMode.Create))
+			try
 			{
-				bmp.Compress(Bitmap.CompressFormat.Png, 100, stream);
+				var imageBitmap = await GetBitmap(image);
+
+				Bitmap bmp = imageBitmap;
+
+				var sdCardPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "icon.png");
+
+				using (var stream = new FileStream(sdCardPath.AbsolutePath, FileMode.Create))
+				{
+					bmp.Compress(Bitmap.CompressFormat.Png, 100, stream);
+				}
+
+				intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(sdCardPath));
+
+				Activity.StartActivity(Intent.CreateChooser(intent,
+					Activity.GetString(Deadpool.Droid.Resource.String.ShareText)));
 			}
-
-			intent.PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(sdCardPath));
-
-			Activity.StartActivity(Intent.CreateChooser(intent,
-				Activity.GetString(Deadpool.Droid.Resource.String.ShareText)));
+			catch { }
 		}
 
 		public static async void SetWallpaper() 
@@ -184,16 +188,14 @@ namespace Deadpool.Services
 			{
 				return;
 			}
-			finally
-			{
-				Handler mainHandler = new Handler(Looper.MainLooper);
 
-				mainHandler.Post(new Java.Lang.Runnable(() =>
-				{
-					Android.Widget.Toast toast = Android.Widget.Toast.MakeText(Activity, Activity.GetString(Deadpool.Droid.Resource.String.WallpaperSetText), ToastLength.Long);
-					toast.Show();
-				}));
-			}
+			Handler mainHandler = new Handler(Looper.MainLooper);
+
+			mainHandler.Post(new Java.Lang.Runnable(() =>
+			{
+				Android.Widget.Toast toast = Android.Widget.Toast.MakeText(Activity, Activity.GetString(Deadpool.Droid.Resource.String.WallpaperSetText), ToastLength.Long);
+				toast.Show();
+			}));
 		}
 
 		public static void ToolbarItemClicked(string text)

@@ -89,11 +89,11 @@ namespace Deadpool.Views
 
             var _itemWallpaper = StackWallpaper;
             AbsoluteLayout.SetLayoutBounds(_itemWallpaper, new Rectangle(1, _wallpaperY, -1, -1));
-            AbsoluteLayout.SetLayoutFlags(_itemWallpaper, AbsoluteLayoutFlags.PositionProportional);
+            AbsoluteLayout.SetLayoutFlags(_itemWallpaper, AbsoluteLayoutFlags.XProportional);
 
             var _itemShare = StackShare;
             AbsoluteLayout.SetLayoutBounds(_itemShare, new Rectangle(1, _shareY, -1, -1));
-            AbsoluteLayout.SetLayoutFlags(_itemShare, AbsoluteLayoutFlags.PositionProportional);
+            AbsoluteLayout.SetLayoutFlags(_itemShare, AbsoluteLayoutFlags.XProportional);
         }
 
     }

@@ -117,7 +117,7 @@ namespace Deadpool.Views {
                     int count = 0;
                     foreach (var item in viewModel.Items)
                     {
-                        if (count >= 25)
+                        if (count == 25 || count == viewModel.Items.Count - 1)
                             Deadpool.Services.DialogService.CloseProgressDialog();
 
                         count = count + 1;
@@ -278,13 +278,13 @@ namespace Deadpool.Views {
 
                        Java.Net.URL url = new Java.Net.URL("http://www.wallpapers.example/Deadpool/" + base_item);
 
-                       connection = (Java.Net.HttpURLConnection)url.OpenConnection();
-                       connection.DoInput = true;
-                       await connection.ConnectAsync();
-                       var stream = connection.InputStream;
-                       var bitmap = await Android.Graphics.BitmapFactory.DecodeStreamAsync(stream);
                        try
                        {
+                           connection = (Java.Net.HttpURLConnection)url.OpenConnection();
+                           connection.DoInput = true;
+                           await connection.ConnectAsync();
+                           var stream = connection.InputStream;
+                           var bitmap = await Android.Graphics.BitmapFactory.DecodeStreamAsync(stream);
                            using (System.IO.FileStream fs = new System.IO.FileStream(newPath, System.IO.FileMode.Create))
                            {
                                bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, fs);
@@ -306,13 +306,13 @@ namespace Deadpool.Views {
 
                        Java.Net.URL url = new Java.Net.URL(path);
 
-                       connection = (Java.Net.HttpURLConnection)url.OpenConnection();
-                       connection.DoInput = true;
-                       await connection.ConnectAsync();
-                       var stream = connection.InputStream;
-                       var bitmap = await Android.Graphics.BitmapFactory.DecodeStreamAsync(stream);
                        try
                        {
+                           connection = (Java.Net.HttpURLConnection)url.OpenConnection();
+                           connection.DoInput = true;
+                           await connection.ConnectAsync();
+                           var stream = connection.InputStream;
+                           var bitmap = await Android.Graphics.BitmapFactory.DecodeStreamAsync(stream);
                            using (System.IO.FileStream fs = new System.IO.FileStream(newPathThumb, System.IO.FileMode.Create))
                            {
                                bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, fs);

@@ -12,7 +12,8 @@ using Xunit;
 namespace Deadpool.Tests
 {
     // One app a test process: the phone is started once, through its permission dialog, on a server folder
-    // whose deadpool_30.jpg is not an image, with wallpaper 1 and its thumbnail already on the SD card.
+    // that lacks deadpool_29.jpg and whose deadpool_30.jpg is not an image, with wallpaper 1 and its thumbnail
+    // already on the SD card.
     public class StartedApp
     {
         public readonly string Web, Sd, Cache, Started, Denied, Granted;
@@ -33,6 +34,7 @@ namespace Deadpool.Tests
                 Image(Path.Combine(Web, $"deadpool_{n}.jpg"), n);
                 Image(Path.Combine(Web, "thumbs", $"deadpool_{n}.jpg"), n);
             }
+            File.Delete(Path.Combine(Web, "deadpool_29.jpg"));
             File.WriteAllText(Path.Combine(Web, "deadpool_30.jpg"), "not an image");
             File.Copy(Path.Combine(Web, "deadpool_1.jpg"), Path.Combine(Cache, "deadpool_1.jpg"));
             File.Copy(Path.Combine(Web, "thumbs", "deadpool_1.jpg"), Path.Combine(Cache, "thumb_deadpool_1.jpg"));
@@ -96,15 +98,16 @@ namespace Deadpool.Tests
         }
 
         [Fact]
-        public void WallpapersAndThumbnailsAreCachedButANonImageIsNotKept()
+        public void WallpapersAndThumbnailsAreCachedButAMissingFileOrANonImageIsNotKept()
         {
             for (var i = 0; i < 300 && !File.Exists(Path.Combine(app.Cache, "thumb_deadpool_30.jpg")); i++) Thread.Sleep(100);
             Thread.Sleep(500);
-            for (var n = 2; n <= 29; n++)
+            for (var n = 2; n <= 30; n++)
             {
-                Assert.NotNull(SKBitmap.Decode(Path.Combine(app.Cache, $"deadpool_{n}.jpg")));
+                if (n < 29) Assert.NotNull(SKBitmap.Decode(Path.Combine(app.Cache, $"deadpool_{n}.jpg")));
                 Assert.NotNull(SKBitmap.Decode(Path.Combine(app.Cache, $"thumb_deadpool_{n}.jpg")));
             }
+            Assert.False(File.Exists(Path.Combine(app.Cache, "deadpool_29.jpg")));
             Assert.False(File.Exists(Path.Combine(app.Cache, "deadpool_30.jpg")));
         }
 
@@ -133,7 +136,7 @@ namespace Deadpool.Tests
         }
 
         [Fact]
-        public void ShareSavesTheImageAsIconPngAndOpensAChooser()
+        public void ShareSavesTheImageAsIconPngAndOpensAChooserButNotForAMissingImage()
         {
             Open(4);
             app.Tap("image menu.png");
@@ -142,10 +145,16 @@ namespace Deadpool.Tests
             Assert.Contains("activity: {android.intent.action.CHOOSER android.intent.extra.INTENT={android.intent.action.SEND image/png android.intent.extra.STREAM=file://" + icon + "} android.intent.extra.TITLE=Share via}", shared);
             Assert.Equal(SKEncodedImageFormat.Png, SKCodec.Create(icon).EncodedFormat);
             Assert.Equal(SKBitmap.Decode(Path.Combine(app.Web, "deadpool_4.jpg")).GetPixel(0, 0), SKBitmap.Decode(icon).GetPixel(0, 0));
+            app.Send("b");
+            Open(29);
+            app.Tap("image menu.png");
+            var failed = app.Tap("button Share") + app.Send("");
+            Assert.DoesNotContain("CHOOSER", failed);
+            Assert.Contains("button Share", failed);
         }
 
         [Fact]
-        public void SetWallpaperSetsTheChosenScreensWithAToastAndCancelSetsNothing()
+        public void SetWallpaperSetsTheChosenScreensWithAToastAndCancelOrAMissingImageSetsNothing()
         {
             Open(5);
             app.Tap("image menu.png");
@@ -161,6 +170,12 @@ namespace Deadpool.Tests
                 else Assert.DoesNotContain("toast", output);
                 Assert.Equal(set, new[] { home, lockScreen }.Where(File.Exists));
             }
+            app.Send("b");
+            Open(29);
+            app.Tap("image menu.png");
+            app.Tap("button Set wallpaper");
+            Assert.DoesNotContain("toast", app.Send("3") + app.Send(""));
+            Assert.False(File.Exists(home));
         }
 
         [Fact]
