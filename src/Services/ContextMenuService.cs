@@ -132,9 +132,7 @@ namespace Deadpool.Services
 
 			try
 			{
-				var imageBitmap = await GetBitmap(image);
-
-				Bitmap bmp = imageBitmap;
+				Bitmap bmp = await GetBitmap(image);
 
 				var sdCardPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + "icon.png");
 
@@ -255,8 +253,7 @@ namespace Deadpool.Services
 		private static Task<Bitmap> GetBitmap(Xamarin.Forms.Image image)
 		{
 			var imageLoaderSourceHandler = new ImageLoaderSourceHandler();
-			var imageBitmap = imageLoaderSourceHandler.LoadImageAsync(image.Source, Activity);
-			return imageBitmap;
+			return imageLoaderSourceHandler.LoadImageAsync(image.Source, Activity);
 		}
 
 		private static async Task SetHomeScreenWallpaper()
@@ -292,9 +289,7 @@ namespace Deadpool.Services
 				Source = source
 			};
 
-			var imageBitmap = await GetBitmap(image);
-
-			Bitmap bmp = imageBitmap;
+			Bitmap bmp = await GetBitmap(image);
 
 			var displayMetrics = new DisplayMetrics();
 
@@ -340,9 +335,7 @@ namespace Deadpool.Services
 				Source = source
 			};
 
-			var imageBitmap = await GetBitmap(image);
-
-			Bitmap bmp = imageBitmap;
+			Bitmap bmp = await GetBitmap(image);
 
 			var displayMetrics = new DisplayMetrics();
 
