@@ -40,7 +40,7 @@ namespace Deadpool.Views
         {
             base.OnAppearing();
 
-            ((Android.App.Activity)Services.ContextMenuService.Activity).RunOnUiThread(async () =>
+            Services.ContextMenuService.Activity.RunOnUiThread(async () =>
             {
                 //We check if in the Artwork view the AdmodView is reaching the container
                 //if it does, it saves ir for future returns to the ItemDetailPage context.
@@ -83,17 +83,14 @@ namespace Deadpool.Views
 
         private void ConfigureButtons()
         {
-         var _menuButtonY = MenuButton.Y;
-            var _wallpaperY = _menuButtonY - 85;
-            var _shareY = _wallpaperY - 60;
+            var wallpaperY = MenuButton.Y - 85;
+            var shareY = wallpaperY - 60;
 
-            var _itemWallpaper = StackWallpaper;
-            AbsoluteLayout.SetLayoutBounds(_itemWallpaper, new Rectangle(1, _wallpaperY, -1, -1));
-            AbsoluteLayout.SetLayoutFlags(_itemWallpaper, AbsoluteLayoutFlags.XProportional);
+            AbsoluteLayout.SetLayoutBounds(StackWallpaper, new Rectangle(1, wallpaperY, -1, -1));
+            AbsoluteLayout.SetLayoutFlags(StackWallpaper, AbsoluteLayoutFlags.XProportional);
 
-            var _itemShare = StackShare;
-            AbsoluteLayout.SetLayoutBounds(_itemShare, new Rectangle(1, _shareY, -1, -1));
-            AbsoluteLayout.SetLayoutFlags(_itemShare, AbsoluteLayoutFlags.XProportional);
+            AbsoluteLayout.SetLayoutBounds(StackShare, new Rectangle(1, shareY, -1, -1));
+            AbsoluteLayout.SetLayoutFlags(StackShare, AbsoluteLayoutFlags.XProportional);
         }
 
     }
