@@ -67,12 +67,12 @@ namespace Deadpool.Tests
         }
     }
 
-    public class JobTests : IClassFixture<StartedApp>
+    public class AppTests : IClassFixture<StartedApp>
     {
         const string Host = "http://www.wallpapers.example/Deadpool/";
         readonly StartedApp app;
 
-        public JobTests(StartedApp app)
+        public AppTests(StartedApp app)
         {
             this.app = app;
             app.Send("b");
